@@ -162,9 +162,7 @@ namespace AvoidBox
             // Removing with a new delegate works because delegates to the same method on the same
             // instance compare equal.
             this.MouseDown -= new MouseEventHandler(Start);
-            // This uses only the 15 centring offset, not the 10 and 20 draw offset that MovePlayer
-            // subtracts.
-            player.Location = new Point(e.X - 15, e.Y - 15);
+            player.Location = new Point(e.X - 10 - 15, e.Y - 20 - 15);
 
             // A fresh timer is created for every round; CheckFinished disables it and detaches
             // Run, so an old timer never drives the game.
