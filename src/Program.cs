@@ -52,6 +52,17 @@ namespace AvoidBox
             {
                 components.Dispose();
             }
+            if (disposing)
+            {
+                if (t != null)
+                    t.Dispose();
+                backBuffer.Dispose();
+                screenBuffer.Dispose();
+                area.Dispose();
+                borderPen.Dispose();
+                playerBrush.Dispose();
+                boxBrush.Dispose();
+            }
             base.Dispose(disposing);
         }
 
@@ -164,8 +175,8 @@ namespace AvoidBox
             this.MouseDown -= new MouseEventHandler(Start);
             player.Location = new Point(e.X - 10 - 15, e.Y - 20 - 15);
 
-            // A fresh timer is created for every round; CheckFinished disables it and detaches
-            // Run, so an old timer never drives the game.
+            // A fresh timer is created for every round; CheckFinished disables it, detaches
+            // Run and disposes it, so an old timer never drives the game.
             t = new System.Windows.Forms.Timer();
             t.Interval = 33;
             t.Tick += new System.EventHandler(Run);
@@ -253,6 +264,7 @@ namespace AvoidBox
             {
                 t.Enabled = false;
                 t.Tick -= new System.EventHandler(Run);
+                t.Dispose();
                 this.MouseMove -= new MouseEventHandler(MovePlayer);
 
                 // The message box blocks this handler; the timer is already disabled so no further
