@@ -38,8 +38,6 @@ namespace AvoidBox.Tests
         protected override void Dispose(bool disposing)
         {
             answerer.Dispose();
-            if (Timer != null)
-                Timer.Stop();
             base.Dispose(disposing);
         }
 
