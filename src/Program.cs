@@ -173,7 +173,7 @@ namespace AvoidBox
             // Removing with a new delegate works because delegates to the same method on the same
             // instance compare equal.
             this.MouseDown -= new MouseEventHandler(Start);
-            player.Location = new Point(e.X - 10 - 15, e.Y - 20 - 15);
+            MovePlayer(sender, e);
 
             // A fresh timer is created for every round; CheckFinished disables it, detaches
             // Run and disposes it, so an old timer never drives the game.
